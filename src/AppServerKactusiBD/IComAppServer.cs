@@ -9,7 +9,7 @@ namespace KNmTipsiBD
    GuidAttribute("CFD84796-5C24-4434-9787-7CA8D03989FE")]
     public interface IComAppServer
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
