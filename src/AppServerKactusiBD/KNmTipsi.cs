@@ -50,7 +50,7 @@ namespace KNmTipsiBD
             if (CommandText == null) CommandText = "";
             if (Params is DBNull) Params = "";
             object[] valParam;
-            if (Params is object[] && !(Params is DBNull)) valParam = (object[])Params;
+            if (Params is object[]) valParam = (object[])Params;
             else
             {
                 valParam = new object[1];
@@ -383,8 +383,7 @@ namespace KNmTipsiBD
             try
             {
                 object[] valParam = (object[])pDataIN;
-                int aux = com.GenerarRMT(valParam);
-                return aux;
+                return com.GenerarRMT(valParam);
             }
             catch (System.ServiceModel.FaultException ex)
             {
