@@ -60,8 +60,7 @@ public class KNmTipsiTests : IDisposable
         Login("", out dataOut, out error, out code);
         Assert.Equal(1, code);
         Assert.Equal("Usuario vacio: acceso denegado", error);
-        var client = new KNmTipsi();
-        client.Set_Appserver("localhost", port);
+        var client = Login();
         Dispose();
         Assert.Equal(1, client.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
     }
